@@ -151,8 +151,8 @@ namespace DbHandlerLib
             b.ReaderQuotas.MaxBytesPerRead = 4194304;
 
             var adr = (isObdeRo) ?
-            new EndpointAddress("http://203.0.113.10/websites/ObdeRo/MyDBService.asmx") :
-            new EndpointAddress("http://www.dbservice-host.example/MyDBService.asmx");
+            new EndpointAddress(Environment.GetEnvironmentVariable("MYDBSERVICE_OBDERO_URL") ?? "http://203.0.113.10/websites/ObdeRo/MyDBService.asmx") :
+            new EndpointAddress(Environment.GetEnvironmentVariable("MYDBSERVICE_URL") ?? "http://www.dbservice-host.example/MyDBService.asmx");
             _wsDB = new MyDBServiceSoapClient(b, adr);
     }
 

@@ -157,8 +157,8 @@ namespace ZEDUpdateManager
                 string dstPath = xmlNodeUpdateFile.Attributes["Path"].Value;
                 string dstFile = Path.Combine(Program.mTempPath, FileUrlPath, dstPath);
                 this.statusFilename.Text = dstPath;
-                Uri uriToDownload = new Uri("http://www.updateserver.example/zed/updatefiles/" + FileUrlPath + "/" + dstPath);
-                downloadFile = "http://www.updateserver.example/zed/updatefiles/" + FileUrlPath + "/" + dstPath;
+                Uri uriToDownload = new Uri(Properties.Settings.Default.UpdateServerUrl + FileUrlPath + "/" + dstPath);
+                downloadFile = Properties.Settings.Default.UpdateServerUrl + FileUrlPath + "/" + dstPath;
                 wc.DownloadFileAsync(uriToDownload, dstFile, pFiles);
             }
         }
@@ -171,7 +171,7 @@ namespace ZEDUpdateManager
         {
             Type t = System.Net.WebRequest.DefaultWebProxy.GetType();
             PropertyInfo webproxy = t.GetProperty("WebProxy", BindingFlags.Instance | BindingFlags.NonPublic);
-            WebProxy proxy1 = (WebProxy)webproxy.GetValue(System.Net.WebRequest.DefaultWebProxy, null);
+            WebProxy proxy1 = (webproxy != null) ? (WebProxy)webproxy.GetValue(System.Net.WebRequest.DefaultWebProxy, null) : (WebProxy)System.Net.WebRequest.DefaultWebProxy;
             proxy1.UseDefaultCredentials = true;
             WebClient client = new WebClient();
             client.Headers.Add("Accept", "*/*");

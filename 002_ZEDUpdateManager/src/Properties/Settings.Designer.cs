@@ -12,5 +12,14 @@ namespace ZEDUpdateManager.Properties {
                 return defaultInstance;    
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://www.updateserver.example/zed/updatefiles/")]
+        public string UpdateServerUrl {
+            get {
+                return ((string)(this["UpdateServerUrl"]));
+            }
+        }
     }
 }

@@ -1,0 +1,8 @@
+namespace DbHandlerLib.DataTypes
+{
+    public interface IDbField
+    {
+        void SetValue(object newValue);
+        object GetValue();
+    }
+}

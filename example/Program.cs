@@ -43,7 +43,6 @@ namespace Example
 
         public static int Main(string[] args)
         {
-            string[] command;
             if (args.Length > 2 && args[0] == "ce")
                 DbEngineHandler.DbAccess = new CeAccess("Data Source=" + args[1]);
             else if (args.Length > 2 && args[0] == "sql")
@@ -55,7 +54,7 @@ namespace Example
                 Console.Error.WriteLine(Usage);
                 return 2;
             }
-            command = args.Skip(args[0] == "service" ? 1 : 2).ToArray();
+            string[] command = args.Skip(args[0] == "service" ? 1 : 2).ToArray();
             CreateTableIfMissing();
 
             switch (command[0] + "/" + command.Length)

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.Common;
 using System.IO;
 using DbHandlerLib;
 using DbHandlerLib.DataTypes;
@@ -45,9 +46,9 @@ namespace Tests
 
     public class RecordTests
     {
-        internal static IDbAccess Open(string engine)
+        internal static IDbAccess Open(string engine, string database = null)
         {
-            string connectionString = "Data Source=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+            string connectionString = "Data Source=" + (database ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"));
             return (engine == "ce") ? new CeAccess(connectionString) : (IDbAccess)new SqlServerAccess(connectionString);
         }
 
@@ -102,6 +103,23 @@ namespace Tests
             table.Rows.Add("b");
             Assert.False(access.SaveNewRow(table));
             Assert.False(access.UpdateExistingRow(table));
+        }
+
+        [Theory]
+        [InlineData("ce")]
+        [InlineData("sql")]
+        public void ExecuteCommandRunsOnTheCallersConnectionAndClosesOnlyWhatItOpened(string engine)
+        {
+            // an in-memory database lives only as long as its one connection
+            IDbAccess access = Open(engine, ":memory:");
+            IDbConnection connection = access.GetConnection();
+            connection.Open();
+            access.ExecuteCommand(connection, "CREATE TABLE Scratch (ID int)");
+            Assert.Equal(1, access.ExecuteCommand(connection, "INSERT INTO Scratch (ID) VALUES (1)"));
+            Assert.Equal(ConnectionState.Open, connection.State);
+            connection.Close();
+            Assert.ThrowsAny<DbException>(() => access.ExecuteCommand(connection, "INSERT INTO Scratch (ID) VALUES (2)"));
+            Assert.Equal(ConnectionState.Closed, connection.State);
         }
 
         [Fact]

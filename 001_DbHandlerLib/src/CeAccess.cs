@@ -151,13 +151,18 @@ namespace DbHandlerLib
 
         public int ExecuteCommand(IDbCommand command)
         {
-            IDbConnection connection = GetConnection();
+            IDbConnection connection = command.Connection ?? GetConnection();
             command.Connection = connection;
             ConnectionState dbState = connection.State;
             if (dbState != ConnectionState.Open) connection.Open();
-            int commandResult = command.ExecuteNonQuery();
-            if (dbState != ConnectionState.Open) connection.Close();
-            return commandResult;
+            try
+            {
+                return command.ExecuteNonQuery();
+            }
+            finally
+            {
+                if (dbState != ConnectionState.Open) connection.Close();
+            }
         }
 
     }

@@ -135,13 +135,18 @@ namespace DbHandlerLib
 
         public int ExecuteCommand(IDbCommand command)
         {
-            IDbConnection connection = GetConnection();
+            IDbConnection connection = command.Connection ?? GetConnection();
             command.Connection = connection;
             var alreadyOpen = connection.State;
             if (alreadyOpen != ConnectionState.Open) connection.Open();
-            int commandResult = command.ExecuteNonQuery();
-            if (alreadyOpen != ConnectionState.Open) connection.Close();
-            return commandResult;
+            try
+            {
+                return command.ExecuteNonQuery();
+            }
+            finally
+            {
+                if (alreadyOpen != ConnectionState.Open) connection.Close();
+            }
         }
 
     }

@@ -211,9 +211,13 @@ namespace ZEDUpdateManager
         /// <param name="e"></param>
         void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            ((WebClient)sender).Dispose();
             if (e.Error != null)
             {
                 MessageBox.Show(downloadFile + Environment.NewLine + "Completed with error\n" + e.Error.ToString());
+                DeleteDownloadedFiles();
+                this.Cursor = Cursors.Default;
+                Close();
             }
             else
             {
@@ -301,7 +305,7 @@ namespace ZEDUpdateManager
             }
             catch (System.ComponentModel.Win32Exception ex)
             {
-                if (ex.NativeErrorCode == 1223)//Windows Error 1223 (ERROR_CANCELLED): This operation required elevation, but the user canceled the operation.
+                if (ex.NativeErrorCode != 1223)//Windows Error 1223 (ERROR_CANCELLED): This operation required elevation, but the user canceled the operation.
                 {
                     MessageBox.Show("Die ZED Eingabehilfe konnte nicht gestartet werden!", "Fehler", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }

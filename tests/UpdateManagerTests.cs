@@ -49,7 +49,7 @@ namespace Tests
             }) { IsBackground = true }.Start();
 
             string configuration = Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd('/')));
-            string build = Path.Combine(AppContext.BaseDirectory, "../../../../002_ZEDUpdateManager/bin", configuration, "net48");
+            string build = Path.Combine(AppContext.BaseDirectory, "../../../../ZEDUpdateManager/bin", configuration, "net48");
             File.Copy(Path.Combine(build, "ZEDUpdateManager.exe"), Path.Combine(app, "ZEDUpdateManager.exe"));
             File.WriteAllText(Path.Combine(app, "ZEDUpdateManager.exe.config"),
                 File.ReadAllText(Path.Combine(build, "ZEDUpdateManager.exe.config")).Replace("http://www.updateserver.example/zed/updatefiles/", url));

@@ -137,15 +137,15 @@ namespace DbHandlerLib
         {
             IDbConnection connection = command.Connection ?? GetConnection();
             command.Connection = connection;
-            var alreadyOpen = connection.State;
-            if (alreadyOpen != ConnectionState.Open) connection.Open();
+            ConnectionState dbState = connection.State;
+            if (dbState != ConnectionState.Open) connection.Open();
             try
             {
                 return command.ExecuteNonQuery();
             }
             finally
             {
-                if (alreadyOpen != ConnectionState.Open) connection.Close();
+                if (dbState != ConnectionState.Open) connection.Close();
             }
         }
 

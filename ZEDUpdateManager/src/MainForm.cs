@@ -170,9 +170,9 @@ namespace ZEDUpdateManager
         private WebClient GetWebClient()
         {
             Type t = System.Net.WebRequest.DefaultWebProxy.GetType();
-            PropertyInfo webproxy = t.GetProperty("WebProxy", BindingFlags.Instance | BindingFlags.NonPublic);
-            WebProxy proxy1 = (webproxy != null) ? (WebProxy)webproxy.GetValue(System.Net.WebRequest.DefaultWebProxy, null) : (WebProxy)System.Net.WebRequest.DefaultWebProxy;
-            proxy1.UseDefaultCredentials = true;
+            PropertyInfo webProxyProperty = t.GetProperty("WebProxy", BindingFlags.Instance | BindingFlags.NonPublic);
+            WebProxy webProxy = (webProxyProperty != null) ? (WebProxy)webProxyProperty.GetValue(System.Net.WebRequest.DefaultWebProxy, null) : (WebProxy)System.Net.WebRequest.DefaultWebProxy;
+            webProxy.UseDefaultCredentials = true;
             WebClient client = new WebClient();
             client.Headers.Add("Accept", "*/*");
             client.UseDefaultCredentials = true;

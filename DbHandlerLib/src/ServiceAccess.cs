@@ -163,7 +163,7 @@ namespace DbHandlerLib
             Array.Copy(dataWithIV, iv, iv.Length);
             Array.Copy(dataWithIV, _ivLength, newdata, 0, newdata.Length);
 
-            byte[] output = new byte[_ivLength];
+            byte[] output;
 
             using (RijndaelManaged r = new RijndaelManaged())
             {

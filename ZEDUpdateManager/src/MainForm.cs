@@ -196,7 +196,7 @@ namespace ZEDUpdateManager
 
             try
             {
-                int progress = (int)((double)lBytesReceived * 100.0 / (double)mTotalBytesToDownload);
+                int progress = (int)(lBytesReceived * 100.0 / mTotalBytesToDownload);
                 pb.Value = progress;
             }
             catch (Exception)
@@ -246,7 +246,6 @@ namespace ZEDUpdateManager
         {
             pb.Visible = false;
 
-            string tempBackupPath = Path.Combine(Program.mTempPath, "Backup");
             lblProgress.Text = "Dateien werden installiert...";
             
             // Neue Programmdateien kopieren
@@ -330,9 +329,8 @@ namespace ZEDUpdateManager
                 string path = Program.mTempPath;
                 Directory.Delete(path, true); // true = delete also subfolders!!
             }
-            catch (Exception eTemp)
+            catch (Exception)
             {
-                string s = eTemp.ToString();
             }
         }
 
@@ -345,7 +343,7 @@ namespace ZEDUpdateManager
         {
             string srcPath = Path.Combine(Program.mTempPath, "program");
             string dstPath = Application.StartupPath;
-            bool bResult = DoCopyFolder(srcPath, dstPath);
+            DoCopyFolder(srcPath, dstPath);
             return true;
         }
 
@@ -359,7 +357,7 @@ namespace ZEDUpdateManager
         {
             string srcPath = Path.Combine(Program.mTempPath, "database");
             string dstPath = GetDataBaseDestPath();
-            bool bResult = DoCopyFolder(srcPath, dstPath);
+            DoCopyFolder(srcPath, dstPath);
             return true;
         }
 
@@ -371,7 +369,7 @@ namespace ZEDUpdateManager
         {
             string specialFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             string path = Path.Combine(specialFolder, "ZED_Erfassungshilfe");
-            Directory.CreateDirectory(Path.Combine( specialFolder, "ZED_Erfassungshilfe"));
+            Directory.CreateDirectory(path);
             return path;
         }
         
